@@ -106,7 +106,7 @@ namespace ralrovan.MailClients
 
 			// uploading
 			html = httpClient.GETResponse("http://www.przeklej.pl/simple_upload");
-			upload_token = Tools.GetHTMLVar(html, "token");
+			upload_token = Tools.GetValueAfter(html, "token");
 			post = "token=" + upload_token;
 			html = httpClient.SendFile2(zadanie, "http://www.przeklej.pl/dodaj_plik_form", post, "plik[plik]", "", file, attName);
 
@@ -117,7 +117,7 @@ namespace ralrovan.MailClients
 				throw new Exception(Lang.GetValue("MailClients", "SendingError"));
 			}
 
-			string filetokens = Tools.GetHTMLVar(html, "filetokens");
+			string filetokens = Tools.GetValueAfter(html, "filetokens");
 			string fileids = Regex.Match(html, "<input [^<>]+name=\"file\\[fileids\\]\"[^<>]+value=\"([^\"]+)\"[^<>]+>").Groups[1].Value;
 
 			// part II

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using ralrovan;
 using System.Net;
-using HttpLinksClient;
 
 namespace Hosting.MailClients
 {

@@ -5,7 +5,7 @@ using System.Net;
 using ralrovan;
 namespace MailClients
 {
-    class TwoSharedClient : HttpLinksClient.HttpLinks
+    class TwoSharedClient : HttpLinks
     {
         Account konto;
         HttpClient httpClient = new HttpClient();

@@ -1,0 +1,9 @@
+namespace ralrovan
+{
+    /// <summary>
+    /// Baza klientów usług z linkami HTTP.
+    /// </summary>
+    public abstract class HttpLinks : MailClient
+    {
+    }
+}
