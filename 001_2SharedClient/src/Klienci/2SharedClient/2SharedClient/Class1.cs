@@ -61,7 +61,7 @@ namespace MailClients
             strPage = httpClient.GETResponse(mh.strLink);
             if (!strPage.Contains("/download/")) throw new Exception("Plik został usunięty");
             string tytul = Tools.FindBetween(strPage, "<title>2shared", "download", "<").Replace(" ", "");
-            string data = "500";
+            string data = Tools.FindBetween(strPage, "File size:", "<b>", "<");
             mh.strLink = data;
             mh.strSubject = tytul;
             lista.Add(mh);
