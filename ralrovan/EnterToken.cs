@@ -16,7 +16,7 @@ namespace ralrovan
         {
             string plik = Path.Combine(Path.GetTempPath(), "kod_" + Guid.NewGuid().ToString("N") + ".png");
             obraz.Save(plik, ImageFormat.Png);
-            Console.WriteLine((caption + " " + text).Trim() + " Przepisz kod z obrazka " + plik + ":");
+            Console.WriteLine((text + " Przepisz kod z obrazka " + plik + ":").Trim());
             kod = Console.ReadLine() ?? "";
         }
 

@@ -14,9 +14,7 @@ namespace stubs
             {
                 if (!Zaloguj(z.Pola["login[login]"], z.Pola["login[pass]"]))
                     return Html("Wystąpiły błędy: zły login lub hasło");
-                Odpowiedz o = Html("Zalogowano");
-                o.Naglowki = "Set-Cookie: user=" + z.Pola["login[login]"] + "; path=/\r\n";
-                return o;
+                return Zalogowany(z.Pola["login[login]"], "Zalogowano");
             }
             if (z.Sciezka == "/simple_upload")
             {
@@ -34,7 +32,7 @@ namespace stubs
             if (z.Sciezka == "/dodaj_pliki" && tokenyPrzeklej.Remove(z.Pola["filetokens"] ?? "") && Pliki.ContainsKey(z.Pola["file[fileids]"]))
                 return Html("<meta http-equiv=\"refresh\" content=\"0;url=/gotowe/" + z.Pola["file[fileids]"] + "\"/>");
             if (z.Sciezka.StartsWith("/gotowe/") && p != null)
-                return Html("<input type=\"text\" value=\"http://www.przeklej.pl/plik/" + p.Id + "\" size=\"60\" readonly=\"readonly\" />");
+                return Html("<input type=\"text\" value=\"" + Linki(p)["prmPrzeklej"] + "\" size=\"60\" readonly=\"readonly\" />");
             if (z.Sciezka.StartsWith("/plik/"))
                 return p == null ? Html("Plik został usunięty.")
                     : Html("<h1><a href=\"/pobierz/" + p.Id + "\" title=\"Pobierz plik\">" + p.Nazwa + "</a></h1><span class=\"size\">" + Rozmiar(p.Dane.Length, " MB", " KB") + "</span>");

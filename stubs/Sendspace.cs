@@ -11,7 +11,7 @@ namespace stubs
                     + "<input type=\"hidden\" name=\"UPLOAD_IDENTIFIER\" value=\"" + Losowy(12) + "\" /><input type=\"hidden\" name=\"DESTINATION_DIR\" value=\"1\" />"
                     + "<input type=\"hidden\" name=\"signature\" value=\"" + Losowy(20) + "\" /><input type=\"file\" name=\"file_0\" /></form>");
             if (z.Sciezka == "/upload" && z.DanePliku != null)
-                return Html("Download Link: <input type=\"text\" value=\"http://www.sendspace.com/file/" + Dodaj(z.NazwaPliku, z.DanePliku).Id + "\" />");
+                return Html("Download Link: <input type=\"text\" value=\"" + Linki(Dodaj(z.NazwaPliku, z.DanePliku))["Sendspace"] + "\" />");
             if (z.Sciezka.StartsWith("/file/"))
                 return p == null ? Html("Sorry, the file you requested is not available.")
                     : Html("<b>Name:</b>" + p.Nazwa + "<br><b>Size:</b>" + Rozmiar(p.Dane.Length, "MB", "KB")

@@ -46,6 +46,7 @@ namespace stubs
         public Dictionary<string, Plik> Pliki = new Dictionary<string, Plik>();
         public Dictionary<string, string> Konta = new Dictionary<string, string>();
         readonly Dictionary<string, string> kody = new Dictionary<string, string>();
+        readonly Dictionary<string, Plik> bilety = new Dictionary<string, Plik>();
         readonly TcpListener sluchacz;
         readonly Random los = new Random();
         static readonly Encoding latin1 = Encoding.GetEncoding("ISO-8859-1");
@@ -55,7 +56,11 @@ namespace stubs
             Serwer s = Start(args);
             Console.WriteLine("Proxy serwisów na http://127.0.0.1:" + s.Port);
             foreach (Plik p in s.Pliki.Values)
-                Console.WriteLine(p.Nazwa + ":\n  " + string.Join("\n  ", s.Linki(p)));
+            {
+                Console.WriteLine(p.Nazwa + ":");
+                foreach (KeyValuePair<string, string> l in s.Linki(p))
+                    Console.WriteLine("  " + l.Key + " " + l.Value);
+            }
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }
@@ -92,13 +97,20 @@ namespace stubs
             }
         }
 
-        public string[] Linki(Plik p)
+        /// <summary>
+        /// Linki pliku w każdym granym serwisie, według nazwy klienta.
+        /// </summary>
+        public Dictionary<string, string> Linki(Plik p)
         {
-            return new string[] {
-                "2shared: http://www.2shared.com/file/" + p.Id + ".html",
-                "Sendspace: http://www.sendspace.com/file/" + p.Id,
-                "prmPrzeklej: http://www.przeklej.pl/plik/" + p.Id,
-                "Wrzuc.to: http://www.wrzuc.to/" + p.Id + ".wt",
+            return new Dictionary<string, string> {
+                { "2shared", "http://www.2shared.com/file/" + p.Id + ".html" },
+                { "Sendspace", "http://www.sendspace.com/file/" + p.Id },
+                { "prmPrzeklej", "http://www.przeklej.pl/plik/" + p.Id },
+                { "Wrzuc.to", "http://www.wrzuc.to/" + p.Id + ".wt" },
+                { "Hostuje", "http://hostuje.net/file.php?id=" + p.Id },
+                { "NetLoad", "http://netload.in/datei" + p.Id + "/" + Uri.EscapeDataString(p.Nazwa) + ".htm" },
+                { "Fileserve", "http://www.fileserve.com/file/" + p.Id },
+                { "Turbobit", "http://turbobit.net/" + p.Id + ".html" }
             };
         }
 
@@ -113,6 +125,34 @@ namespace stubs
         Plik PlikZ(string tekst)
         {
             return Pliki.Values.FirstOrDefault(p => (tekst ?? "").Contains(p.Id));
+        }
+
+        /// <summary>
+        /// Nowy bilet do pobrania pliku (po kodzie z obrazka albo zalogowaniu).
+        /// </summary>
+        string Bilet(Plik p)
+        {
+            string b = Losowy(12);
+            bilety[b] = p;
+            return b;
+        }
+
+        /// <summary>
+        /// Plik biletu, który stoi w tekście; null gdy go nie ma.
+        /// </summary>
+        Plik PlikZBiletu(string tekst)
+        {
+            return bilety.Where(b => tekst.Contains(b.Key)).Select(b => b.Value).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Odpowiedź na udane logowanie: ciasteczko user.
+        /// </summary>
+        static Odpowiedz Zalogowany(string login, string tresc)
+        {
+            Odpowiedz o = Html(tresc);
+            o.Naglowki = "Set-Cookie: user=" + login + "; path=/\r\n";
+            return o;
         }
 
         void Obsluz(TcpClient klient)
@@ -228,6 +268,11 @@ namespace stubs
                 : h.EndsWith("sendspace.com") ? Sendspace(z)
                 : h == "www.przeklej.pl" ? Przeklej(z)
                 : h.EndsWith("wrzuc.to") ? Wrzuc(z)
+                : h == "hostuje.net" ? Hostuje(z)
+                : h.EndsWith("netload.in") ? NetLoad(z)
+                : h.EndsWith("fileserve.com") ? Fileserve(z)
+                : h == "www.google.com" ? ReCaptcha(z)
+                : h.EndsWith("turbobit.net") ? Turbobit(z)
                 : null;
             if (o == null)
                 o = new Odpowiedz { Kod = 404, Cialo = Encoding.UTF8.GetBytes("Nie ma takiej strony") };

@@ -23,7 +23,7 @@ namespace stubs
                 return Html("Your upload has successfully completed!");
             }
             if (z.Sciezka == "/uploadComplete.jsp" && wysylki2shared.TryGetValue(z.Pola["sId"] ?? "", out p) && p != null)
-                return Html("<form action=\"http://www.2shared.com/file/" + p.Id + ".html\" method=\"get\"></form>");
+                return Html("<form action=\"" + Linki(p)["2shared"] + "\" method=\"get\"></form>");
             if (z.Sciezka.StartsWith("/file/"))
                 return p == null ? Html("<title>2shared - file not found</title>The file link that you requested is not valid.")
                     : Html("<title>2shared - download " + p.Nazwa + "</title>File size: <b>" + p.Dane.Length

@@ -27,7 +27,7 @@ public class Serwisy1Tests
     public void Wrzuc_InfoIPobieranie()
     {
         int kod;
-        string link = "http://www.wrzuc.to/" + Pomoc.Kot.Id + ".wt", cel = System.IO.Path.Combine(Pomoc.Katalog, "kot.pobrany");
+        string link = Pomoc.Stub.Linki(Pomoc.Kot)["Wrzuc.to"], cel = System.IO.Path.Combine(Pomoc.Katalog, "kot.pobrany");
         string wynik = Pomoc.Uruchom(out kod, "Wrzuc.to", "download", link, cel);
         Assert.True(kod == 0, wynik);
         Assert.Contains("Nazwa: kot.txt", wynik);
@@ -39,6 +39,8 @@ public class Serwisy1Tests
     [InlineData("2shared", "http://www.2shared.com/file/brak.html", "Plik został usunięty")]
     [InlineData("Sendspace", "http://www.sendspace.com/file/brak", "Plik został usunięty badź nie istnieje")]
     [InlineData("prmPrzeklej", "http://www.przeklej.pl/plik/brak", "Plik został usunięty")]
+    [InlineData("Hostuje", "http://hostuje.net/file.php?id=brak", "Plik został usunięty")]
+    [InlineData("NetLoad", "http://netload.in/dateibrak/a.htm", "This file has been removed")]
     public void UsunietyPlik(string serwis, string link, string komunikat)
     {
         int kod;

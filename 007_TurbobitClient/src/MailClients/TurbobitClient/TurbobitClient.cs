@@ -140,6 +140,7 @@ namespace ralrovan.MailClients
 
             string rozmiarPliku = Tools.FindBetween(html, "download-file download-file-free", "/b>", "</");
             rozmiarPliku = rozmiarPliku.Replace(" ", "");
+            int multiplier = rozmiarPliku.Contains("Mb") || rozmiarPliku.Contains("Мб") ? 1024 * 1024 : 1024;
             rozmiarPliku = rozmiarPliku.Replace("Mb", "");
             rozmiarPliku = rozmiarPliku.Replace("Kb", "");
             rozmiarPliku = rozmiarPliku.Replace("Мб", "");
@@ -147,9 +148,6 @@ namespace ralrovan.MailClients
 
             if (nazwaPliku == "" || rozmiarPliku == "")
                 throw new Exception("This file has been removed");
-
-            int multiplier;
-            multiplier = (1024);
 
             mh.strLink = ((int)(float.Parse(rozmiarPliku.Replace(".", ",")) * multiplier)).ToString();
 
