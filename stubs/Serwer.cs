@@ -181,7 +181,7 @@ namespace stubs
                 s.Write(o.Cialo, 0, o.Cialo.Length);
                 s.Flush();
             }
-            catch (IOException)
+            catch (Exception)
             {
             }
         }
