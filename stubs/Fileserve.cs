@@ -38,8 +38,8 @@ namespace stubs
                 odblokowaneFileserve.Add(z.Pola["recaptcha_shortencode_field"]);
                 return Html("{\"success\":1}");
             }
-            if (z.Sciezka.StartsWith("/dl/") && PlikZBiletu(z.Sciezka) != null)
-                return Dane(z, PlikZBiletu(z.Sciezka));
+            if (z.Sciezka.StartsWith("/dl/"))
+                return DaneZBiletu(z);
             if (!z.Sciezka.StartsWith("/file/"))
                 return null;
             if (p == null)

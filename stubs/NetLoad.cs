@@ -10,17 +10,16 @@ namespace stubs
         Odpowiedz NetLoad(Zapytanie z)
         {
             Plik p = PlikZ(z.Sciezka + "?" + z.Pola["file_id"]);
-            bool zalogowany = z.Uzytkownik != null && Konta.ContainsKey(z.Uzytkownik);
             if (z.Host == "api.netload.in" && z.Sciezka == "/info.php")
                 return Html((p == null ? z.Pola["file_id"] + ";;0;offline" : p.Id + ";" + p.Nazwa + ";" + p.Dane.Length + ";online"));
             if (z.Sciezka.StartsWith("/datei"))
                 return p == null ? Html("This file is not available.")
-                    : zalogowany ? Html("<div><a class=\"whitelink\" href=\"http://netload.in/dl/" + Bilet(p) + "\">&raquo; continue with a free download</a></div></div>")
+                    : z.Uzytkownik != null ? Html("<div><a class=\"whitelink\" href=\"http://netload.in/dl/" + Bilet(p) + "\">&raquo; continue with a free download</a></div></div>")
                     : Html("<div class=\"Free_dl\"><a href=\"index.php?id=10&amp;file_id=" + p.Id + "\"><img src=\"free.png\" /></a></div>");
             if (z.Sciezka == "/share/includes/captcha.php" && p != null)
                 return Obrazek("netload" + p.Id);
-            if (z.Sciezka.StartsWith("/dl/") && PlikZBiletu(z.Sciezka) != null)
-                return Dane(z, PlikZBiletu(z.Sciezka));
+            if (z.Sciezka.StartsWith("/dl/"))
+                return DaneZBiletu(z);
             if (z.Host == "upload.netload.in" && z.DanePliku != null && haszeNetLoad.Remove(z.Pola["upload_hash"] ?? ""))
             {
                 p = Dodaj(z.NazwaPliku, z.DanePliku);

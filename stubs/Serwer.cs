@@ -138,11 +138,12 @@ namespace stubs
         }
 
         /// <summary>
-        /// Plik biletu, który stoi w tekście; null gdy go nie ma.
+        /// Treść pliku biletu, który stoi w ścieżce; null gdy go nie ma.
         /// </summary>
-        Plik PlikZBiletu(string tekst)
+        Odpowiedz DaneZBiletu(Zapytanie z)
         {
-            return bilety.Where(b => tekst.Contains(b.Key)).Select(b => b.Value).FirstOrDefault();
+            Plik p = bilety.Where(b => z.Sciezka.Contains(b.Key)).Select(b => b.Value).FirstOrDefault();
+            return p == null ? null : Dane(z, p);
         }
 
         /// <summary>
@@ -263,6 +264,8 @@ namespace stubs
         {
             if (z.Sesja == null)
                 z.Sesja = Losowy(16);
+            if (z.Uzytkownik != null && !Konta.ContainsKey(z.Uzytkownik))
+                z.Uzytkownik = null;
             string h = z.Host;
             Odpowiedz o = h.EndsWith("2shared.com") ? TwoShared(z)
                 : h.EndsWith("sendspace.com") ? Sendspace(z)

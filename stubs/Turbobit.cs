@@ -10,13 +10,12 @@ namespace stubs
         Odpowiedz Turbobit(Zapytanie z)
         {
             Plik p = PlikZ(z.Sciezka);
-            bool zalogowany = z.Uzytkownik != null && Konta.ContainsKey(z.Uzytkownik);
             if (z.Sciezka == "/user/login")
                 return Zaloguj(z.Pola["user[login]"], z.Pola["user[pass]"]) ? Zalogowany(z.Pola["user[login]"], "Witaj " + z.Pola["user[login]"]) : Html("Błędny login lub hasło");
             if (z.Sciezka == "/pl")
                 return Html("Turbobit.net");
             if (z.Sciezka == "/")
-                return Html("<script>var flashvars = \"lang=pl&urlSite=http://s1.turbobit.net/uploadfile&apptype=fd1\";\nvar user = 'user_id=" + (zalogowany ? "uid-" + z.Uzytkownik : "") + "';</script>");
+                return Html("<script>var flashvars = \"lang=pl&urlSite=http://s1.turbobit.net/uploadfile&apptype=fd1\";\nvar user = 'user_id=" + (z.Uzytkownik != null ? "uid-" + z.Uzytkownik : "") + "';</script>");
             if (z.Sciezka == "/uploadfile" && z.DanePliku != null)
                 return Html("{\"result\":true,\"id\":\"" + Dodaj(z.NazwaPliku, z.DanePliku).Id + "\",\"message\":\"Everything is ok\"}");
             if (z.Sciezka.EndsWith(".html"))
@@ -35,8 +34,8 @@ namespace stubs
             }
             if (z.Sciezka.StartsWith("/download/timeout/") && p != null)
                 return Html(odblokowaneTurbobit.Remove(p.Id) ? "<a href='/download/redirect/" + Bilet(p) + "'>Pobierz plik</a>" : "Najpierw przepisz kod z obrazka");
-            if (z.Sciezka.StartsWith("/download/redirect/") && PlikZBiletu(z.Sciezka) != null)
-                return Dane(z, PlikZBiletu(z.Sciezka));
+            if (z.Sciezka.StartsWith("/download/redirect/"))
+                return DaneZBiletu(z);
             return null;
         }
     }
