@@ -13,8 +13,8 @@ namespace stubs
             if (z.Host == "www.wrzuc.to" && z.Sciezka.EndsWith(".wt"))
                 return p == null ? Html("<title>Wrzuc.to</title>Nie znaleziono pliku.")
                     : Html("<head><title>" + p.Nazwa + "</title><link rel=\"canonical\" href=\"" + Linki(p)["Wrzuc.to"] + "\" /></head>"
-                        + "<table class=\"info\"><tr><td>" + p.Dane.Length.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture)
-                        + "</td></tr></table><script>$.post(\"/ajax/server/prepair\", { md5: \"" + p.Id + "\" }, function(d) {});</script>");
+                        + "<table class=\"info\"><tr><td>" + (p.Dane.Length / 1048576.0).ToString("0.00", new System.Globalization.CultureInfo("pl-PL"))
+                        + " MiB</td></tr></table><script>$.post(\"/ajax/server/prepair\", { md5: \"" + p.Id + "\" }, function(d) {});</script>");
             if (z.Sciezka == "/ajax/server/prepair" && (p = PlikZ(z.Pola["md5"])) != null)
             {
                 przygotowaneWrzuc.Add(p.Id);

@@ -27,12 +27,13 @@ public class Serwisy1Tests
     public void Wrzuc_InfoIPobieranie()
     {
         int kod;
-        string link = Pomoc.Stub.Linki(Pomoc.Kot)["Wrzuc.to"], cel = System.IO.Path.Combine(Pomoc.Katalog, "kot.pobrany");
+        byte[] dane = System.IO.File.ReadAllBytes(Pomoc.Plik("pol.bin", 1572864));
+        string link = Pomoc.Stub.Linki(Pomoc.Stub.Dodaj("pol.bin", dane))["Wrzuc.to"], cel = System.IO.Path.Combine(Pomoc.Katalog, "pol.pobrany");
         string wynik = Pomoc.Uruchom(out kod, "Wrzuc.to", "download", link, cel);
         Assert.True(kod == 0, wynik);
-        Assert.Contains("Nazwa: kot.txt", wynik);
-        Assert.Contains("Rozmiar: 11", wynik);
-        Assert.Equal("Ala ma kota", System.IO.File.ReadAllText(cel));
+        Assert.Contains("Nazwa: pol.bin", wynik);
+        Assert.Contains("Rozmiar: 1572864", wynik);
+        Assert.Equal(dane, System.IO.File.ReadAllBytes(cel));
     }
 
     [Theory]

@@ -30,10 +30,21 @@ public class ZasadyTests
     [Fact]
     public void GetSize_LiczyBajtyZMBiKB()
     {
-        Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
         Assert.Equal("2097152", SendspaceMailClient.GetSize("1.5MB"));
         Assert.Equal("20480", SendspaceMailClient.GetSize("20KB"));
         Assert.Equal("", SendspaceMailClient.GetSize("0KB"));
         Assert.Equal("", SendspaceMailClient.GetSize("100B"));
+    }
+
+    [Theory]
+    [InlineData(typeof(ralrovan.MailClients.FileserveClient), "Fileserve")]
+    [InlineData(typeof(ralrovan.MailClients.TurbobitClient), "Turbobit")]
+    public void GetMails_UlamkowyRozmiarWKazdejKulturze(System.Type typ, string serwis)
+    {
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+        MailClient klient = (MailClient)System.Activator.CreateInstance(typ);
+        klient.Login(new Account { info = Pomoc.Stub.Linki(Pomoc.Stub.Dodaj("pol.bin", new byte[1572864]))[serwis] });
+        Assert.Equal("1572864", klient.GetMails(new byte[4], 1)[1].strLink);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using ralrovan;
@@ -41,9 +42,9 @@ namespace Hosting.MailClients
             strPage = httpClient.GETResponse(myMH.strLink);
 
             string fn = Tools.FindBetween(strPage, "<title>", "</title>");
-            string fs = Tools.FindBetween(strPage, "class=\"info\"", "td>", "</").Replace(" ", "").Replace("MiB", "").Replace(",", "");
+            string fs = Tools.FindBetween(strPage, "class=\"info\"", "td>", "</").Replace(" ", "").Replace("MiB", "");
             Logger.Add(fn); Logger.Add(fs);
-            myMH.strLink = fs;
+            myMH.strLink = ((int)(float.Parse(fs.Replace(".", ","), new CultureInfo("pl-PL")) * 1048576)).ToString();
             myMH.strSubject = fn;
             headerList.Add(myMH);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using FileserveClient.Properties;
 
 namespace ralrovan.MailClients
@@ -113,11 +114,11 @@ namespace ralrovan.MailClients
             int wspol = 1048576;
             if (sFileSize.ToLower().Contains("mb"))
             {
-                size = (int)(float.Parse(sFileSize.ToLower().Replace("mb", "").Replace(".", ",")) * wspol);
+                size = (int)(float.Parse(sFileSize.ToLower().Replace("mb", "").Replace(".", ","), new CultureInfo("pl-PL")) * wspol);
             }
             else if (sFileSize.ToLower().Contains("kb"))
             {
-                size = (int)(float.Parse(sFileSize.ToLower().Replace("kb", "").Replace(".", ",")) * 1024);
+                size = (int)(float.Parse(sFileSize.ToLower().Replace("kb", "").Replace(".", ","), new CultureInfo("pl-PL")) * 1024);
             }
             if (size == 0)
                 throw new Exception("File has not existe");

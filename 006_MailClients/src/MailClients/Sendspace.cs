@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using ralrovan;
 using System.Net;
@@ -65,7 +66,7 @@ namespace Transfer.MailClients
 
             if (Size.Contains("mb"))
             {
-                dplik = decimal.Parse(Size.Replace("mb", ""));
+                dplik = decimal.Parse(Size.Replace("mb", ""), new CultureInfo("pl-PL"));
                 if (dplik == new decimal(0))
                     return "";
 
@@ -77,7 +78,7 @@ namespace Transfer.MailClients
 
             if (Size.Contains("kb"))
             {
-                dplik = decimal.Parse(Size.Replace("kb", ""));
+                dplik = decimal.Parse(Size.Replace("kb", ""), new CultureInfo("pl-PL"));
                 if (dplik == new decimal(0))
                     return "";
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Net;
 using System.Text;
 
@@ -149,7 +150,7 @@ namespace ralrovan.MailClients
             if (nazwaPliku == "" || rozmiarPliku == "")
                 throw new Exception("This file has been removed");
 
-            mh.strLink = ((int)(float.Parse(rozmiarPliku.Replace(".", ",")) * multiplier)).ToString();
+            mh.strLink = ((int)(float.Parse(rozmiarPliku.Replace(".", ","), new CultureInfo("pl-PL")) * multiplier)).ToString();
 
             mh.strSubject = nazwaPliku;
             headers.Add(mh);
