@@ -1,4 +1,5 @@
 // Zastępstwo (stand-in) serwisu Fileserve (www.fileserve.com, także po https, serwer upload.fileserve.com).
+using System;
 using System.Collections.Generic;
 
 namespace stubs
@@ -7,6 +8,8 @@ namespace stubs
     {
         readonly HashSet<string> odblokowaneFileserve = new HashSet<string>();
         readonly Dictionary<string, Plik> wysylkiFileserve = new Dictionary<string, Plik>();
+        /// <summary>Bez konta następne pobieranie dopiero po tej chwili.</summary>
+        DateTime nastepneFileserve;
 
         Odpowiedz Fileserve(Zapytanie z)
         {
@@ -47,8 +50,14 @@ namespace stubs
             bool odblokowany = odblokowaneFileserve.Contains(p.Id);
             if (z.Pola["downloadLink"] == "wait")
                 return Html(odblokowany ? "1" : "fail");
+            if (z.Pola["download"] == "normal" && z.Uzytkownik == null && DateTime.Now < nastepneFileserve)
+                return Html("You need to wait " + (int)Math.Ceiling((nastepneFileserve - DateTime.Now).TotalSeconds) + " seconds to start another download.");
             if (z.Pola["download"] == "normal" && odblokowaneFileserve.Remove(p.Id))
+            {
+                if (z.Uzytkownik == null)
+                    nastepneFileserve = DateTime.Now.AddSeconds(5);
                 return Przekierowanie("http://www.fileserve.com/dl/" + Bilet(p));
+            }
             if (z.Metoda == "POST")
                 return Html("{\"success\":\"showCaptcha\"}");
             return Html("<h1>File name: " + p.Nazwa + " File size: " + Rozmiar(p.Dane.Length, " MB", " KB") + " [<a href=\"#\">report</a>]</h1>"

@@ -15,6 +15,19 @@ public class Serwisy2Tests
         Pomoc.WysylanieInfoPobieranie(serwis, 0, konto);
     }
 
+    [Fact]
+    public void Fileserve_DrugiePobranieCzekaNaSerwis()
+    {
+        int kod;
+        string cel = System.IO.Path.Combine(Pomoc.Katalog, "kot.fileserve");
+        for (int i = 0; i < 2; i++)
+        {
+            string wynik = Pomoc.Uruchom(out kod, "Fileserve", "download", Pomoc.Stub.Linki(Pomoc.Kot)["Fileserve"], cel);
+            Assert.True(kod == 0, wynik);
+            Assert.Equal("Ala ma kota", System.IO.File.ReadAllText(cel));
+        }
+    }
+
     [Theory]
     [InlineData("Hostuje", "Błędnie przepisany kod z obrazka")]
     [InlineData("NetLoad", "Niepoprawny kod")]

@@ -91,6 +91,7 @@ namespace ralrovan.MailClients
             if (web.Contains("You need to wait"))
             {
                 EnterToken(new TokenEventArgs(null, int.Parse(Tools.FindBetween(web, "You need to wait", "seconds").Replace(" ", "")) * 1000, Parent));
+                web = httpClient.POSTResponse(mh.strLink, "download=normal");
             }
 
             web = "http" + Tools.FindBetween(httpClient.myResponse.Headers.ToString(), "Location", "http", "\r\n");
