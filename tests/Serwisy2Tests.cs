@@ -28,6 +28,16 @@ public class Serwisy2Tests
         }
     }
 
+    [Fact]
+    public void Hostuje_StronaBleduZamiastPliku()
+    {
+        ralrovan.MailClient klient = new Mail.MailClients.HostujeLinkClient();
+        klient.Login(new ralrovan.Account { info = "http://hostuje.net/file.php?id=brak" });
+        System.Console.SetIn(new System.IO.StringReader("kod"));
+        System.Exception ex = Assert.Throws<System.Exception>(() => klient.GetAttachment(new ralrovan.MailHeader { strLink = "http://hostuje.net/file.php?id=brak" }, 0));
+        Assert.Equal(ralrovan.ExceptionClass.strUnknownError, ex.Message);
+    }
+
     [Theory]
     [InlineData("Hostuje", "Błędnie przepisany kod z obrazka")]
     [InlineData("NetLoad", "Niepoprawny kod")]

@@ -135,6 +135,7 @@ namespace Mail.MailClients
 
                 if (strPage.Contains("Błędny kod z obrazka"))
                     throw new Exception(ExceptionClass.strTokenError);
+                throw new Exception(ExceptionClass.strUnknownError);
             }
             return hwr;
         }
