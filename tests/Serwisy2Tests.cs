@@ -29,12 +29,15 @@ public class Serwisy2Tests
     }
 
     [Fact]
-    public void Hostuje_StronaBleduZamiastPliku()
+    public void Hostuje_PlikUsunietyPrzedPobraniem()
     {
+        stubs.Plik p = Pomoc.Stub.Dodaj("usuniety.bin", new byte[100]);
         ralrovan.MailClient klient = new Mail.MailClients.HostujeLinkClient();
-        klient.Login(new ralrovan.Account { info = "http://hostuje.net/file.php?id=brak" });
+        klient.Login(new ralrovan.Account { info = Pomoc.Stub.Linki(p)["Hostuje"] });
+        ralrovan.MailHeader[] naglowki = klient.GetMails(new byte[4], 1);
+        Pomoc.Stub.Pliki.Remove(p.Id);
         System.Console.SetIn(new System.IO.StringReader("kod"));
-        System.Exception ex = Assert.Throws<System.Exception>(() => klient.GetAttachment(new ralrovan.MailHeader { strLink = "http://hostuje.net/file.php?id=brak" }, 0));
+        System.Exception ex = Assert.Throws<System.Exception>(() => klient.GetAttachment(naglowki[0], 0));
         Assert.Equal(ralrovan.ExceptionClass.strUnknownError, ex.Message);
     }
 
