@@ -77,7 +77,7 @@ namespace ralrovan.MailClients {
 
                 String file_id = Tools.FindBetween(strPage, "file_id\" type=\"hidden\" value=\"", "\" />");
                 DateTime akt = DateTime.Now;
-                int akt_pause = (int)((double)pause - akt.Subtract(now).TotalMilliseconds);
+                int akt_pause = (int)(pause - akt.Subtract(now).TotalMilliseconds);
                 if (akt_pause > 0)
                     base.EnterToken(new TokenEventArgs(null, akt_pause + 100, base.Parent));
                 strPage = httpClient.POSTResponse("http://www.netload.in/index.php?id=10", "file_id=" + file_id + "&captcha_check=" + hash + "&start=");
@@ -97,13 +97,13 @@ namespace ralrovan.MailClients {
 
         public override MailHeader[] GetMails(byte[] crc32, int segments)
         {
-            List<MailHeader> B = new List<MailHeader>();
-            MailHeader M = default(MailHeader);
-            M.strLink = konto.info;
-            M.byCRC32Segment = new byte[4];
-            B.Add(M);
+            List<MailHeader> lista = new List<MailHeader>();
+            MailHeader mh = default(MailHeader);
+            mh.strLink = konto.info;
+            mh.byCRC32Segment = new byte[4];
+            lista.Add(mh);
 
-            String dat = Regex.Match(M.strLink, "/datei(.*?)[/\\.]").Groups[1].Value;
+            String dat = Regex.Match(mh.strLink, "/datei(.*?)[/\\.]").Groups[1].Value;
             String page = httpClient.GETResponse("http://api.netload.in/info.php?auth=" + AUTH + "&file_id=" + dat + "&bz=1");
             String[] strs = page.Split(';');
             if (strs.Length > 1)
@@ -111,12 +111,12 @@ namespace ralrovan.MailClients {
                 if (strs[3].Contains("offline"))
                     throw new Exception("This file has been removed");
 
-                M.strLink = strs[2];
-                M.strSubject = strs[1];
-                B.Add(M);
+                mh.strLink = strs[2];
+                mh.strSubject = strs[1];
+                lista.Add(mh);
             }
 
-            return B.ToArray();
+            return lista.ToArray();
         }
 
         public override void Logout()
