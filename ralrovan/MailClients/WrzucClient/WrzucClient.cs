@@ -85,7 +85,7 @@ namespace Hosting.MailClients
             konto = acc;
         }
 
-        private long GFS(string url)
+        private long GetFileSize(string url)
         {
             System.Net.ServicePointManager.Expect100Continue = httpClient.expect100;
 

@@ -79,7 +79,7 @@ namespace ralrovan.MailClients
 
 			// segment plikowy
 			System.Threading.Thread.Sleep(2000);
-			mh.strLink = GFS("http://www.przeklej.pl" + href).ToString();
+			mh.strLink = GetFileSize("http://www.przeklej.pl" + href).ToString();
 			mh.strSubject = fileName;
 			lista.Add(mh);
 
@@ -96,7 +96,7 @@ namespace ralrovan.MailClients
 			if (konto.login != "")
 			{
 				// podane login i pass
-				post = "login%5Blogin%5D=" + UE(konto.login) + "&login%5Bpass%5D=" + UE(konto.haslo);
+				post = "login%5Blogin%5D=" + UrlEncode(konto.login) + "&login%5Bpass%5D=" + UrlEncode(konto.haslo);
 				html = httpClient.POSTResponse("http://www.przeklej.pl/loguj", post);
 				if (html.Contains("Wystąpiły błędy"))
 				{
@@ -121,7 +121,7 @@ namespace ralrovan.MailClients
 			string fileids = Regex.Match(html, "<input [^<>]+name=\"file\\[fileids\\]\"[^<>]+value=\"([^\"]+)\"[^<>]+>").Groups[1].Value;
 
 			// part II
-			post = "filetokens=" + UE(filetokens) + "&file%5Bfileids%5D=" + UE(fileids) + "&file%5Bdescription_" + UE(fileids) + "%5D=&privacy-status=1&file%5Bhaslo_pliki%5D=&email=0&file%5Bemail%5D=&directory-val=0&file%5Bfoldername%5D=&file%5Bdescription%5D=&file%5Bhaslo%5D=";
+			post = "filetokens=" + UrlEncode(filetokens) + "&file%5Bfileids%5D=" + UrlEncode(fileids) + "&file%5Bdescription_" + UrlEncode(fileids) + "%5D=&privacy-status=1&file%5Bhaslo_pliki%5D=&email=0&file%5Bemail%5D=&directory-val=0&file%5Bfoldername%5D=&file%5Bdescription%5D=&file%5Bhaslo%5D=";
 			html = httpClient.POSTResponse("http://www.przeklej.pl/dodaj_pliki", post);
 
 			// nie bandura
@@ -159,12 +159,12 @@ namespace ralrovan.MailClients
 			return new prmPrzeklej();
 		}
 
-		string UE(string text)
+		string UrlEncode(string text)
 		{
 			return System.Web.HttpUtility.UrlEncode(text, System.Text.Encoding.GetEncoding("UTF-8"));
 		}
 
-		long GFS(string url)
+		long GetFileSize(string url)
 		{
 			System.Net.ServicePointManager.Expect100Continue = httpClient.expect100;
 
