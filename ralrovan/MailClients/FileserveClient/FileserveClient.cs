@@ -61,8 +61,7 @@ namespace ralrovan.MailClients
             String web = httpClient.GETResponse(mh.strLink);
             httpClient.POSTResponse(mh.strLink, "checkDownload=check");
             string RecaptchaKey = Tools.FindBetween(web, "reCAPTCHA_publickey='", "';");
-            string url;
-            url = "http://www.google.com/recaptcha/api/challenge?k=" + RecaptchaKey + "&ajax=1&cachestop=0." + RandomSource.rand.Next(100000, 999999) + "1317723142";
+            string url = "http://www.google.com/recaptcha/api/challenge?k=" + RecaptchaKey + "&ajax=1&cachestop=0." + RandomSource.rand.Next(100000, 999999) + "1317723142";
             string challengePage = httpClient.GETResponse(url);
             string RecaptchaChallenge = Tools.FindBetween(challengePage, "challenge : '", "',");
             string RecaptchaToken = new EnterToken(httpClient.ImageResponse("http://www.google.com/recaptcha/api/image?c=" + RecaptchaChallenge), "", "").Ret()[0];

@@ -61,13 +61,13 @@ namespace Transfer.MailClients
             Size = Size.ToLower();
             Size = Size.Replace(".", ",");
 
-            decimal dplik = new decimal(0);
+            decimal dplik = 0;
             long size = 0;
 
             if (Size.Contains("mb"))
             {
                 dplik = decimal.Parse(Size.Replace("mb", ""), new CultureInfo("pl-PL"));
-                if (dplik == new decimal(0))
+                if (dplik == 0)
                     return "";
 
                 size = (long)Math.Ceiling(dplik);
@@ -79,7 +79,7 @@ namespace Transfer.MailClients
             if (Size.Contains("kb"))
             {
                 dplik = decimal.Parse(Size.Replace("kb", ""), new CultureInfo("pl-PL"));
-                if (dplik == new decimal(0))
+                if (dplik == 0)
                     return "";
 
                 size = (long)Math.Ceiling(dplik);

@@ -182,7 +182,7 @@ namespace ralrovan.MailClients
             opcje += "&user[memory]=on";
             opcje += "&user[submit]=Zaloguj się";
 
-            string html = httpClient.POSTResponse("https://turbobit.net/user/login", opcje);
+            httpClient.POSTResponse("https://turbobit.net/user/login", opcje);
         }
 
         /// <summary>

@@ -134,10 +134,8 @@ namespace ralrovan.MailClients
 			// udana ekstrakcja linka
 			html = httpClient.GETResponse("http://www.przeklej.pl/" + m2.Groups[1].Value);
 
-			string HC = Regex.Match(html, "<input [^<>]+value=\"([^\"]+)\"[^<>]+ readonly=\"readonly\"\\s*/?>").Groups[1].Value;
-			string pass = "";
-			zadanie.hc.HashCodeClear = HC;
-			zadanie.hc.EditPassword = pass;
+			zadanie.hc.HashCodeClear = Regex.Match(html, "<input [^<>]+value=\"([^\"]+)\"[^<>]+ readonly=\"readonly\"\\s*/?>").Groups[1].Value;
+			zadanie.hc.EditPassword = "";
 		}
 
 		public override void Login(Account acc)
