@@ -1,6 +1,6 @@
 using Xunit;
 
-public class Serwisy2Tests
+public class SerwisyZKodemTests
 {
     [Theory]
     [InlineData("Hostuje")]

@@ -1,6 +1,6 @@
 using Xunit;
 
-public class Serwisy1Tests
+public class SerwisyBezKoduTests
 {
     [Theory]
     [InlineData("2shared", 5000)]
